@@ -29,7 +29,7 @@ namespace AppServer
         {
             ServiceHost lo_host = new ServiceHost(typeof(AppServerWcf));
             lo_host.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;
-            ServiceEndpoint lo_punto = lo_host.AddServiceEndpoint(typeof(IAppServerWcf), new NetTcpBinding(SecurityMode.None),
+            ServiceEndpoint lo_punto = lo_host.AddServiceEndpoint(typeof(IAppServerWcf), new NetTcpBinding(SecurityMode.Transport),
                 "net.tcp://127.0.0.1:" + pInPuerto + "/KNmMplcaWCF");
             SerializadorArreglos.Aplicar(lo_punto.Contract);
             lo_host.Open();

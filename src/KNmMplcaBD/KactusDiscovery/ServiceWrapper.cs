@@ -6,14 +6,15 @@ using System.ServiceModel.Description;
 
 namespace KactusDiscovery
 {
-    // Canal WCF (net.tcp, una sesion por cliente) hacia el servidor de aplicaciones Kactus en pStHost:pStPuerto.
+    // Canal WCF (net.tcp, una sesion por cliente, cifrado y con el servidor autenticado por la seguridad de transporte)
+    // hacia el servidor de aplicaciones Kactus en pStHost:pStPuerto. Mono no aplica la seguridad de transporte en net.tcp.
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
         public ServiceWrapper(string pStHost, string pStPuerto)
         {
-            ChannelFactory<T> lo_fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+            ChannelFactory<T> lo_fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
                 new EndpointAddress("net.tcp://" + pStHost + ":" + pStPuerto + "/KNmMplcaWCF"));
             SerializadorArreglos.Aplicar(lo_fabrica.Endpoint.Contract);
             Channel = lo_fabrica.CreateChannel();
