@@ -7,7 +7,7 @@ namespace KNmMplcaBD
     [Guid("906A5E8F-DDD1-4CA3-9F05-B280A55EE3D0")]
     public interface IKNmMplca 
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStHost, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();

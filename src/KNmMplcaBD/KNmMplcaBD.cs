@@ -20,8 +20,8 @@ namespace KNmMplcaBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_puerto;
 
         public KNmMplca()
         {
@@ -29,16 +29,16 @@ namespace KNmMplcaBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) throw new System.Runtime.InteropServices.COMException(g_Txterror);
 
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStHost, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<KNmMplcaBD.ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
+            g_host = pStHost;
+            g_puerto = pStPuerto;
+            com = new ServiceWrapper<KNmMplcaBD.ServiceReference.IAppServerWcf>(pStHost, pStPuerto).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)
