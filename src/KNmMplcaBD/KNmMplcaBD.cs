@@ -1,10 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using System.ServiceModel.Configuration;
 using KNmMplcaBD.ServiceReference;
 using KactusDiscovery;
-using System.Timers;
 
 namespace KNmMplcaBD
 {
@@ -263,9 +261,8 @@ namespace KNmMplcaBD
             try
             {
                 g_data_in = p_data_in;
-                System.Object[] lo_data_in = (System.Object[])p_data_in;
                 System.Object[] lo_data_out;
-                int lin_rtn = com.ProgramLogin(lo_data_in, out lo_data_out, out p_txtError);
+                int lin_rtn = com.ProgramLogin((System.Object[])p_data_in, out lo_data_out, out p_txtError);
                 p_data_out = lo_data_out;
 
                 return lin_rtn;
@@ -385,10 +382,8 @@ namespace KNmMplcaBD
         {
             try
             {
-                System.Object[] loArrAux = (System.Object[])pArrPrograma;
-
                 System.Object[] lo_data_out;
-                this.com.BuscarPathProgramaArreglo(loArrAux, pStParams, pStTipUsua, pStCodUsua, out lo_data_out);
+                this.com.BuscarPathProgramaArreglo((System.Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out lo_data_out);
                 pDataOUT = lo_data_out;
             }
             catch (FaultException ex)
@@ -413,10 +408,7 @@ namespace KNmMplcaBD
         {
             try
             {
-                System.Object[] lo_data_in = (System.Object[])pDataIN;
-                int lin_rtn = com.GenerarRMT(lo_data_in);
-
-                return lin_rtn;
+                return com.GenerarRMT((System.Object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -439,8 +431,7 @@ namespace KNmMplcaBD
         {
             try
             {
-                System.Object[] lo_data_in = (System.Object[])pDataIN;
-                com.AsignaEmpresa(lo_data_in);
+                com.AsignaEmpresa((System.Object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -464,9 +455,8 @@ namespace KNmMplcaBD
         {
             try
             {
-                System.Object[] lo_data_in = (System.Object[])pDataIN;
                 System.Object[] lo_data_out;
-                int lin_rtn = com.EjecutarSQL(lo_data_in, out lo_data_out, out pStError);
+                int lin_rtn = com.EjecutarSQL((System.Object[])pDataIN, out lo_data_out, out pStError);
                 pDataOUT = lo_data_out;
 
                 return lin_rtn;
@@ -478,9 +468,8 @@ namespace KNmMplcaBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                System.Object[] lo_data_in = (System.Object[])pDataIN;
                 System.Object[] lo_data_out;
-                int lin_rtn = com.EjecutarSQL(lo_data_in, out lo_data_out, out pStError);
+                int lin_rtn = com.EjecutarSQL((System.Object[])pDataIN, out lo_data_out, out pStError);
                 pDataOUT = lo_data_out;
 
                 return lin_rtn;
@@ -488,9 +477,8 @@ namespace KNmMplcaBD
             catch (TimeoutException)
             {
                 InicializaServer();
-                System.Object[] lo_data_in = (System.Object[])pDataIN;
                 System.Object[] lo_data_out;
-                int lin_rtn = com.EjecutarSQL(lo_data_in, out lo_data_out, out pStError);
+                int lin_rtn = com.EjecutarSQL((System.Object[])pDataIN, out lo_data_out, out pStError);
                 pDataOUT = lo_data_out;
 
                 return lin_rtn;
